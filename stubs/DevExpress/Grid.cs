@@ -108,7 +108,12 @@ namespace DevExpress.XtraGrid.Columns
         public new bool Visible
         {
             get => VisibleIndex >= 0;
-            set { if (!value) VisibleIndex = -1; else if (!Visible) View.Show(this); }
+            set
+            {
+                if (value == Visible) return;
+                if (value) View.Show(this);
+                else VisibleIndex = -1;
+            }
         }
 
         // -1 hides the column; any other value puts it at that place among the shown columns.
