@@ -96,7 +96,7 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
         private void Run(object warehouse = null)
         {
             if (warehouse != null) Get<LookUpEdit>("LookUpSelector").EditValue = warehouse;
-            Get<SimpleButton>("ImageButton").PerformClick();
+            Get<SimpleButton>("QueryButton").PerformClick();
         }
 
         private static object Cell(GridView view, int row, string field) => view[view.Columns[field].Index, row].Value;
@@ -117,8 +117,8 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
         {
             Open();
             Assert.Equal("1", Convert.ToString(Get<LookUpEdit>("LookUpSelector").EditValue));
-            Assert.Equal(DateTime.Today.AddDays(-7), ((DateTime)Get<_dateEdit>("EndDateEdit").EditValue).Date);
-            Assert.Equal(DateTime.Today, ((DateTime)Get<_dateEdit>("StartDateEdit").EditValue).Date);
+            Assert.Equal(DateTime.Today.AddDays(-7), ((DateTime)Get<_dateEdit>("FromDateEdit").EditValue).Date);
+            Assert.Equal(DateTime.Today, ((DateTime)Get<_dateEdit>("ToDateEdit").EditValue).Date);
             Assert.Equal(0, Get<ComboBoxEdit>("ComboSelector").SelectedIndex);
             Assert.True(Main.Columns["CloseQty"].Visible);
             Assert.False(Main.Columns["CloseAmount"].Visible);
@@ -227,7 +227,7 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
             DefaultSettings.export_folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             Open();
             Run();
-            foreach (var button in new[] { "ExportButton", "PrintButton", "RefreshButton" }) Get<SimpleButton>(button).PerformClick();
+            foreach (var button in new[] { "MainExportButton", "DetailExportButton", "SummaryExportButton" }) Get<SimpleButton>(button).PerformClick();
             string Sheet(string name, int row, int column)
             {
                 using (var book = new XLWorkbook(Path.Combine(DefaultSettings.export_folder, name + ".xlsx")))
@@ -293,7 +293,7 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
             }
             Sql("DELETE FROM UserColumn");
             Run();
-            Assert.False(Get<GridBand>("FifthGridBand13").Visible || Get<GridBand>("FifthGridBand20").Visible || Get<GridBand>("FifthGridBand28").Visible);
+            Assert.False(Get<GridBand>("MainUserFieldBand").Visible || Get<GridBand>("ThirdUserFieldBand").Visible || Get<GridBand>("SecondUserFieldBand").Visible);
         }
     }
 }

@@ -32,20 +32,20 @@ namespace Sto_Product_Report1
             LookUpSelector.Properties.ValueMember = StringLookup.bq(825790390);
             LookUpSelector.Properties.DisplayMember = "WarehouseName";
             SecondLabel = Put(new LabelControl { Text = "From / to" }, 65);
-            EndDateEdit = Put(new PluginInterface._dateEdit(), 110);
-            StartDateEdit = Put(new PluginInterface._dateEdit(), 110);
+            FromDateEdit = Put(new PluginInterface._dateEdit(), 110);
+            ToDateEdit = Put(new PluginInterface._dateEdit(), 110);
             ComboSelector = Put(new ComboBoxEdit(), 140);
             ComboSelector.Items.AddRange(new object[] { "Quantity", "Quantity and amount" });
-            ImageButton = Put(new SimpleButton { Text = "Query" }, 80);
-            ExportButton = Put(new SimpleButton { Text = "Products to Excel" }, 130);
-            PrintButton = Put(new SimpleButton { Text = "Documents to Excel" }, 140);
-            RefreshButton = Put(new SimpleButton { Text = "Categories to Excel" }, 140);
+            QueryButton = Put(new SimpleButton { Text = "Query" }, 80);
+            MainExportButton = Put(new SimpleButton { Text = "Products to Excel" }, 130);
+            DetailExportButton = Put(new SimpleButton { Text = "Documents to Excel" }, 140);
+            SummaryExportButton = Put(new SimpleButton { Text = "Categories to Excel" }, 140);
 
-            MainGridView = AddColumns(new BandedGridView(), FifthGridBand13 = new GridBand(), MeasureFields,
+            MainGridView = AddColumns(new BandedGridView(), MainUserFieldBand = new GridBand(), MeasureFields,
                 "WarehouseName", "ProductCode", "ProductName", "CategoryName");
-            ThirdGridView = AddColumns(new BandedGridView { Name = StringLookup.bq(825790255) }, FifthGridBand20 = new GridBand(), MeasureFields,
+            ThirdGridView = AddColumns(new BandedGridView { Name = StringLookup.bq(825790255) }, ThirdUserFieldBand = new GridBand(), MeasureFields,
                 StringLookup.bq(825790237), StringLookup.bq(825790219), "DocDate");
-            SecondGridView = AddColumns(new BandedGridView(), FifthGridBand28 = new GridBand(), MeasureFields,
+            SecondGridView = AddColumns(new BandedGridView(), SecondUserFieldBand = new GridBand(), MeasureFields,
                 "WarehouseName", "ProductCode", "ProductName", StringLookup.bq(825790237), StringLookup.bq(825790219), "DocDate");
             FourthGridView = AddColumns(new BandedGridView(), null, MeasureFields.Except(UnitFields), "CategoryName");
 
@@ -55,7 +55,7 @@ namespace Sto_Product_Report1
             ButtonPanel.Controls.Add(FirstButton);
             ReportTabPage.Controls.Add(ButtonPanel);
             DetailTabPage = AddPage("By document", detailGrid = new GridControl { Dock = DockStyle.Fill, MainView = SecondGridView });
-            ThirdTabPage = AddPage("By category", FourthGrid = new GridControl { Dock = DockStyle.Fill, MainView = FourthGridView });
+            ThirdTabPage = AddPage("By category", summaryGrid = new GridControl { Dock = DockStyle.Fill, MainView = FourthGridView });
 
             Controls.Add(MainTabControl);
             Controls.Add(TopPanel);
@@ -65,11 +65,11 @@ namespace Sto_Product_Report1
 
             Load += HandleFormLoad;
             FormClosed += OnFormClosed;
-            ImageButton.Click += OnRebuildRequested;
+            QueryButton.Click += OnRebuildRequested;
             ComboSelector.SelectedIndexChanged += ApplyColumnVisibility;
-            ExportButton.Click += ExportMainToExcel;
-            PrintButton.Click += ExportDetailToExcel;
-            RefreshButton.Click += ExportExtraToExcel;
+            MainExportButton.Click += ExportMainToExcel;
+            DetailExportButton.Click += ExportDetailToExcel;
+            SummaryExportButton.Click += ExportSummaryToExcel;
             SecondGridView.MouseDoubleClick += OnDetailGridDoubleClick;
             FirstButton.Click += OpenFocusedDetail;
             MainGridView.Scroll += SyncViewScrollPosition;

@@ -258,9 +258,9 @@ namespace Sto_Product_Report1
             ToExcel(StringLookup.bq(825790449), detailGrid);
         }
 
-        private void ExportExtraToExcel(object sender, EventArgs e)
+        private void ExportSummaryToExcel(object sender, EventArgs e)
         {
-            ToExcel(StringLookup.bq(825790430), FourthGrid);
+            ToExcel(StringLookup.bq(825790430), summaryGrid);
         }
 
         private void SyncViewScrollPosition(object sender, EventArgs e)

@@ -75,8 +75,8 @@ namespace Sto_Product_Report1
         {
             SqlCommand cmd = new SqlCommand(string.Empty, Conn);
             cmd.CommandTimeout = 1200;
-            cmd.Parameters.Add(StringLookup.bq(825789164), System.Data.SqlDbType.DateTime).Value = EndDateEdit.EditValue;
-            cmd.Parameters.Add(StringLookup.bq(825789150), System.Data.SqlDbType.DateTime).Value = StartDateEdit.EditValue;
+            cmd.Parameters.Add(StringLookup.bq(825789164), System.Data.SqlDbType.DateTime).Value = FromDateEdit.EditValue;
+            cmd.Parameters.Add(StringLookup.bq(825789150), System.Data.SqlDbType.DateTime).Value = ToDateEdit.EditValue;
             if (System.Convert.ToInt32(LookUpSelector.EditValue) > -1)
                 cmd.Parameters.Add(StringLookup.bq(825789134), System.Data.SqlDbType.Int).Value = LookUpSelector.EditValue;
             else
@@ -107,15 +107,15 @@ namespace Sto_Product_Report1
             mainGrid.DataSource = null;
             mainGrid.LevelTree.Nodes.Clear();
             detailGrid.DataSource = null;
-            FourthGrid.DataSource = null;
+            summaryGrid.DataSource = null;
 
             StockDataSet.Relations.Clear();
 
-            if (StockDataSet.Tables.IndexOf(SettingKeyOne) >= 0)
-                StockDataSet.Tables[SettingKeyOne].Constraints.Clear();
+            if (StockDataSet.Tables.IndexOf(MainTableName) >= 0)
+                StockDataSet.Tables[MainTableName].Constraints.Clear();
 
-            if (StockDataSet.Tables.IndexOf(SettingKeyTwo) >= 0)
-                StockDataSet.Tables[SettingKeyTwo].Constraints.Clear();
+            if (StockDataSet.Tables.IndexOf(DetailTableName) >= 0)
+                StockDataSet.Tables[DetailTableName].Constraints.Clear();
 
             StockDataSet.Tables.Clear();
 
@@ -123,16 +123,16 @@ namespace Sto_Product_Report1
 
             if (StockDataSet.Tables.Count > 2)
             {
-                StockDataSet.Tables[0].TableName = SettingKeyOne;
-                StockDataSet.Tables[1].TableName = SettingKeyTwo;
-                StockDataSet.Tables[2].TableName = SettingKeyThree;
+                StockDataSet.Tables[0].TableName = MainTableName;
+                StockDataSet.Tables[1].TableName = DetailTableName;
+                StockDataSet.Tables[2].TableName = SummaryTableName;
 
-                StockDataSet.Relations.Add(StringLookup.bq(825789001), new System.Data.DataColumn[] { StockDataSet.Tables[SettingKeyOne].Columns[StringLookup.bq(825789878)], StockDataSet.Tables[SettingKeyOne].Columns[StringLookup.bq(825789862)], StockDataSet.Tables[SettingKeyOne].Columns[StringLookup.bq(825789850)] }, new System.Data.DataColumn[] { StockDataSet.Tables[SettingKeyTwo].Columns[StringLookup.bq(825789878)], StockDataSet.Tables[SettingKeyTwo].Columns[StringLookup.bq(825789862)], StockDataSet.Tables[SettingKeyTwo].Columns[StringLookup.bq(825789850)] });
-                mainGrid.DataSource = StockDataSet.Tables[SettingKeyOne];
+                StockDataSet.Relations.Add(StringLookup.bq(825789001), new System.Data.DataColumn[] { StockDataSet.Tables[MainTableName].Columns[StringLookup.bq(825789878)], StockDataSet.Tables[MainTableName].Columns[StringLookup.bq(825789862)], StockDataSet.Tables[MainTableName].Columns[StringLookup.bq(825789850)] }, new System.Data.DataColumn[] { StockDataSet.Tables[DetailTableName].Columns[StringLookup.bq(825789878)], StockDataSet.Tables[DetailTableName].Columns[StringLookup.bq(825789862)], StockDataSet.Tables[DetailTableName].Columns[StringLookup.bq(825789850)] });
+                mainGrid.DataSource = StockDataSet.Tables[MainTableName];
 
-                detailGrid.DataSource = StockDataSet.Tables[SettingKeyTwo];
+                detailGrid.DataSource = StockDataSet.Tables[DetailTableName];
 
-                FourthGrid.DataSource = StockDataSet.Tables[SettingKeyThree];
+                summaryGrid.DataSource = StockDataSet.Tables[SummaryTableName];
 
                 mainGrid.LevelTree.Nodes.Add(StringLookup.bq(825789001), ThirdGridView);
             }
@@ -157,9 +157,9 @@ namespace Sto_Product_Report1
             DBRes.Fill(StockDataSet, StringLookup.bq(825789941), StringLookup.bq(825789699));
             if (StockDataSet.Tables[StringLookup.bq(825789699)].Rows.Count == 0)
             {
-                FifthGridBand20.Visible = false;
-                FifthGridBand13.Visible = false;
-                FifthGridBand28.Visible = false;
+                ThirdUserFieldBand.Visible = false;
+                MainUserFieldBand.Visible = false;
+                SecondUserFieldBand.Visible = false;
             }
 
             for (int i = 0; i < StockDataSet.Tables[StringLookup.bq(825789699)].Rows.Count; i++)
@@ -180,23 +180,23 @@ namespace Sto_Product_Report1
         {
             base.SetPermissionVars();
 
-            DBRes.Fill(ReportDataSet, StringLookup.bq(825789796) + UserID.ToString() + StringLookup.bq(825789501), SettingKeyFour);
-            LookUpSelector.Properties.DataSource = ReportDataSet.Tables[SettingKeyFour];
+            DBRes.Fill(WarehouseDataSet, StringLookup.bq(825789796) + UserID.ToString() + StringLookup.bq(825789501), WarehouseTableName);
+            LookUpSelector.Properties.DataSource = WarehouseDataSet.Tables[WarehouseTableName];
 
-            if (ReportDataSet.Tables[SettingKeyFour].Select(StringLookup.bq(825789534)).Length != 0)
-                LookUpSelector.EditValue = ReportDataSet.Tables[SettingKeyFour].Select(StringLookup.bq(825789534))[0][StringLookup.bq(825790390)];
+            if (WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825789534)).Length != 0)
+                LookUpSelector.EditValue = WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825789534))[0][StringLookup.bq(825790390)];
             else
             {
-                if (ReportDataSet.Tables[SettingKeyFour].Rows.Count > 0)
+                if (WarehouseDataSet.Tables[WarehouseTableName].Rows.Count > 0)
                 {
-                    if (ReportDataSet.Tables[SettingKeyFour].Select(StringLookup.bq(825790399) + DefaultSettings.active_warehouse_id.ToString()).Length != 0)
+                    if (WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825790399) + DefaultSettings.active_warehouse_id.ToString()).Length != 0)
                         LookUpSelector.EditValue = DefaultSettings.active_warehouse_id;
                     else
-                        LookUpSelector.EditValue = ReportDataSet.Tables[SettingKeyFour].Rows[0][StringLookup.bq(825790390)];
+                        LookUpSelector.EditValue = WarehouseDataSet.Tables[WarehouseTableName].Rows[0][StringLookup.bq(825790390)];
                 }
             }
-            EndDateEdit.EditValue = DateTime.Now.AddDays(-7);
-            StartDateEdit.EditValue = DateTime.Now;
+            FromDateEdit.EditValue = DateTime.Now.AddDays(-7);
+            ToDateEdit.EditValue = DateTime.Now;
 
             ConfigureColumns();
             bool isEditable = base.isEditable;

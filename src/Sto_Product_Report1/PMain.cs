@@ -21,22 +21,22 @@ namespace Sto_Product_Report1
         #region 초기화 함수
 
         DataSet StockDataSet = new DataSet();
-        DataSet ReportDataSet = new DataSet();
+        DataSet WarehouseDataSet = new DataSet();
 
-        private string SettingKeyOne = StringLookup.bq(825788852);
-        private string SettingKeyTwo = StringLookup.bq(825788835);
-        private string SettingKeyThree = StringLookup.bq(825788817);
-        private string SettingKeyFour = StringLookup.bq(825788830);
+        private string MainTableName = StringLookup.bq(825788852);
+        private string DetailTableName = StringLookup.bq(825788835);
+        private string SummaryTableName = StringLookup.bq(825788817);
+        private string WarehouseTableName = StringLookup.bq(825788830);
 
         public PMain()
             : base()
         {
             InitializeComponent();
 
-            ImageButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788814));
-            ExportButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788923));
-            PrintButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788923));
-            RefreshButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788923));
+            QueryButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788814));
+            MainExportButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788923));
+            DetailExportButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788923));
+            SummaryExportButton.Image = (Image)PluginInterface._static.rm.GetObject(StringLookup.bq(825788923));
 
             MainGridView.KeyDown += (this.HandleGridKeyDown);
             MainGridView.CustomDrawCell += (this.ColorCells);
@@ -111,14 +111,14 @@ namespace Sto_Product_Report1
         private XtraTabPage SecondTabPage;
         private BarDockControl BarDockArea;
         private PanelControl TopPanel;
-        private SimpleButton ImageButton;
+        private SimpleButton QueryButton;
         private LabelControl FirstLabel;
         private LabelControl SecondLabel;
         private LookUpEdit LookUpSelector;
         private XtraTabControl MainTabControl;
         private XtraTabPage ReportTabPage;
-        private PluginInterface._dateEdit StartDateEdit;
-        private PluginInterface._dateEdit EndDateEdit;
+        private PluginInterface._dateEdit ToDateEdit;
+        private PluginInterface._dateEdit FromDateEdit;
         private ComboBoxEdit ComboSelector;
         private XtraTabPage DetailTabPage;
         private PanelControl FilterPanel;
@@ -257,7 +257,7 @@ namespace Sto_Product_Report1
         private BandedGridColumn ThirdGridColumn38;
         private BandedGridColumn ThirdGridColumn39;
         private BandedGridColumn ThirdGridColumn40;
-        private GridControl FourthGrid;
+        private GridControl summaryGrid;
         private BandedGridView FourthGridView;
         private BandedGridColumn FourthGridColumn01;
         private BandedGridColumn FourthGridColumn02;
@@ -332,10 +332,10 @@ namespace Sto_Product_Report1
         private GridBand FifthGridBand06;
         private BandedGridColumn FifthGridColumn39;
         private BandedGridColumn FifthGridColumn40;
-        private SimpleButton ExportButton;
+        private SimpleButton MainExportButton;
         private PanelControl ButtonPanel;
-        private SimpleButton PrintButton;
-        private SimpleButton RefreshButton;
+        private SimpleButton DetailExportButton;
+        private SimpleButton SummaryExportButton;
         private BandedGridColumn FifthGridColumn41;
         private BandedGridColumn FifthGridColumn42;
         private BandedGridColumn FifthGridColumn43;
@@ -345,7 +345,7 @@ namespace Sto_Product_Report1
         private GridBand FifthGridBand10;
         private GridBand FifthGridBand11;
         private GridBand FifthGridBand12;
-        private GridBand FifthGridBand13;
+        private GridBand MainUserFieldBand;
         private BandedGridColumn FifthGridColumn44;
         private BandedGridColumn FifthGridColumn45;
         private BandedGridColumn FifthGridColumn46;
@@ -362,7 +362,7 @@ namespace Sto_Product_Report1
         private GridBand FifthGridBand17;
         private GridBand FifthGridBand18;
         private GridBand FifthGridBand19;
-        private GridBand FifthGridBand20;
+        private GridBand ThirdUserFieldBand;
         private BandedGridColumn FifthGridColumn54;
         private BandedGridColumn FifthGridColumn55;
         private BandedGridColumn FifthGridColumn56;
@@ -380,7 +380,7 @@ namespace Sto_Product_Report1
         private GridBand FifthGridBand25;
         private GridBand FifthGridBand26;
         private GridBand FifthGridBand27;
-        private GridBand FifthGridBand28;
+        private GridBand SecondUserFieldBand;
         private BandedGridColumn FifthGridColumn64;
         private BandedGridColumn FifthGridColumn65;
         private BandedGridColumn FifthGridColumn66;
