@@ -95,7 +95,7 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
 
         private void Run(object warehouse = null)
         {
-            if (warehouse != null) Get<LookUpEdit>("LookUpSelector").EditValue = warehouse;
+            if (warehouse != null) Get<LookUpEdit>("WarehouseLookUp").EditValue = warehouse;
             Get<SimpleButton>("QueryButton").PerformClick();
         }
 
@@ -116,10 +116,10 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
         public void OpeningPicksTheDefaultWarehouseDatesAndQuantityMode()
         {
             Open();
-            Assert.Equal("1", Convert.ToString(Get<LookUpEdit>("LookUpSelector").EditValue));
+            Assert.Equal("1", Convert.ToString(Get<LookUpEdit>("WarehouseLookUp").EditValue));
             Assert.Equal(DateTime.Today.AddDays(-7), ((DateTime)Get<_dateEdit>("FromDateEdit").EditValue).Date);
             Assert.Equal(DateTime.Today, ((DateTime)Get<_dateEdit>("ToDateEdit").EditValue).Date);
-            Assert.Equal(0, Get<ComboBoxEdit>("ComboSelector").SelectedIndex);
+            Assert.Equal(0, Get<ComboBoxEdit>("ModeComboBox").SelectedIndex);
             Assert.True(Main.Columns["CloseQty"].Visible);
             Assert.False(Main.Columns["CloseAmount"].Visible);
             Assert.False(Summary.Columns["LastInDate"].Visible);
@@ -130,10 +130,10 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
         {
             DefaultSettings.active_warehouse_id = 2;
             Open(2);
-            Assert.Equal("2", Convert.ToString(Get<LookUpEdit>("LookUpSelector").EditValue));
+            Assert.Equal("2", Convert.ToString(Get<LookUpEdit>("WarehouseLookUp").EditValue));
             DefaultSettings.active_warehouse_id = 7;
             Open(2);
-            Assert.Equal("-1", Convert.ToString(Get<LookUpEdit>("LookUpSelector").EditValue));
+            Assert.Equal("-1", Convert.ToString(Get<LookUpEdit>("WarehouseLookUp").EditValue));
         }
 
         [Fact]
@@ -172,11 +172,11 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
         public void AmountModeShowsCostsOnlyToUsersWithTheCostRight()
         {
             Open();
-            Get<ComboBoxEdit>("ComboSelector").SelectedIndex = 1;
+            Get<ComboBoxEdit>("ModeComboBox").SelectedIndex = 1;
             Assert.True(Main.Columns["CloseCost"].Visible && Main.Columns["CloseAmount"].Visible && Summary.Columns["LastInDate"].Visible);
 
             Open(2);
-            Get<ComboBoxEdit>("ComboSelector").SelectedIndex = 1;
+            Get<ComboBoxEdit>("ModeComboBox").SelectedIndex = 1;
             Assert.True(Main.Columns["CloseAmount"].Visible && Detail.Columns["SalesAmount"].Visible);
             Assert.False(Main.Columns["CloseCost"].Visible || Level.Columns["SalesProfit"].Visible || Summary.Columns["OpenCost"].Visible);
         }
@@ -257,7 +257,7 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
             Get<TabControl>("MainTabControl").SelectedIndex = 0;
             Raise(Level, "OnEnter", EventArgs.Empty);
             Level.CurrentCell = Level[0, 0];
-            Get<SimpleButton>("FirstButton").PerformClick();
+            Get<SimpleButton>("OpenDocumentButton").PerformClick();
             Assert.Equal(new[] { "SAL S-1", "PUR P-2" }, form.Opened);
         }
 
@@ -268,7 +268,7 @@ INSERT INTO StockMove VALUES (1, 1, 'P-1', 'PUR', '{Day(-20)}', 10, 50, 50), (1,
             Run();
             Get<TabControl>("MainTabControl").SelectedIndex = 1;
             Raise(Detail, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 5, Detail.Height - 5, 0));
-            Get<SimpleButton>("FirstButton").PerformClick();
+            Get<SimpleButton>("OpenDocumentButton").PerformClick();
             Assert.Empty(form.Opened);
         }
 

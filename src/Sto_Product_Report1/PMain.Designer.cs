@@ -27,15 +27,15 @@ namespace Sto_Product_Report1
         {
             MainTabControl = new XtraTabControl { Dock = DockStyle.Fill };
             TopPanel = new PanelControl { Dock = DockStyle.Top, Height = 36 };
-            FirstLabel = Put(new LabelControl { Text = "Warehouse" }, 70);
-            LookUpSelector = Put(new LookUpEdit(), 160);
-            LookUpSelector.Properties.ValueMember = StringLookup.bq(825790390);
-            LookUpSelector.Properties.DisplayMember = "WarehouseName";
-            SecondLabel = Put(new LabelControl { Text = "From / to" }, 65);
+            WarehouseLabel = Put(new LabelControl { Text = "Warehouse" }, 70);
+            WarehouseLookUp = Put(new LookUpEdit(), 160);
+            WarehouseLookUp.Properties.ValueMember = StringLookup.bq(825790390);
+            WarehouseLookUp.Properties.DisplayMember = "WarehouseName";
+            DateLabel = Put(new LabelControl { Text = "From / to" }, 65);
             FromDateEdit = Put(new PluginInterface._dateEdit(), 110);
             ToDateEdit = Put(new PluginInterface._dateEdit(), 110);
-            ComboSelector = Put(new ComboBoxEdit(), 140);
-            ComboSelector.Items.AddRange(new object[] { "Quantity", "Quantity and amount" });
+            ModeComboBox = Put(new ComboBoxEdit(), 140);
+            ModeComboBox.Items.AddRange(new object[] { "Quantity", "Quantity and amount" });
             QueryButton = Put(new SimpleButton { Text = "Query" }, 80);
             MainExportButton = Put(new SimpleButton { Text = "Products to Excel" }, 130);
             DetailExportButton = Put(new SimpleButton { Text = "Documents to Excel" }, 140);
@@ -51,11 +51,11 @@ namespace Sto_Product_Report1
 
             ReportTabPage = AddPage("By product", mainGrid = new GridControl { Dock = DockStyle.Fill, MainView = MainGridView });
             ButtonPanel = new PanelControl { Dock = DockStyle.Top, Height = 34 };
-            FirstButton = new SimpleButton { Text = "Open document", Bounds = new Rectangle(4, 4, 130, 26) };
-            ButtonPanel.Controls.Add(FirstButton);
+            OpenDocumentButton = new SimpleButton { Text = "Open document", Bounds = new Rectangle(4, 4, 130, 26) };
+            ButtonPanel.Controls.Add(OpenDocumentButton);
             ReportTabPage.Controls.Add(ButtonPanel);
             DetailTabPage = AddPage("By document", detailGrid = new GridControl { Dock = DockStyle.Fill, MainView = SecondGridView });
-            ThirdTabPage = AddPage("By category", summaryGrid = new GridControl { Dock = DockStyle.Fill, MainView = FourthGridView });
+            SummaryTabPage = AddPage("By category", summaryGrid = new GridControl { Dock = DockStyle.Fill, MainView = FourthGridView });
 
             Controls.Add(MainTabControl);
             Controls.Add(TopPanel);
@@ -66,12 +66,12 @@ namespace Sto_Product_Report1
             Load += HandleFormLoad;
             FormClosed += OnFormClosed;
             QueryButton.Click += OnRebuildRequested;
-            ComboSelector.SelectedIndexChanged += ApplyColumnVisibility;
+            ModeComboBox.SelectedIndexChanged += ApplyColumnVisibility;
             MainExportButton.Click += ExportMainToExcel;
             DetailExportButton.Click += ExportDetailToExcel;
             SummaryExportButton.Click += ExportSummaryToExcel;
             SecondGridView.MouseDoubleClick += OnDetailGridDoubleClick;
-            FirstButton.Click += OpenFocusedDetail;
+            OpenDocumentButton.Click += OpenFocusedDetail;
             MainGridView.Scroll += SyncViewScrollPosition;
         }
 

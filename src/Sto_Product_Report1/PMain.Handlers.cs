@@ -60,7 +60,7 @@ namespace Sto_Product_Report1
                 FourthGridView.Columns[i].Visible = true;
             }
 
-            if (ComboSelector.SelectedIndex == 0)
+            if (ModeComboBox.SelectedIndex == 0)
             {
                 MainGridView.Columns[StringLookup.bq(825788702)].Visible = false;
                 MainGridView.Columns[StringLookup.bq(825788687)].Visible = false;
@@ -175,7 +175,7 @@ namespace Sto_Product_Report1
                 FourthGridView.Columns[StringLookup.bq(825789277)].Visible = false;
             }
 
-            if (ComboSelector.SelectedIndex == 1 && !is_can_see_cost)
+            if (ModeComboBox.SelectedIndex == 1 && !is_can_see_cost)
             {
                 MainGridView.Columns[StringLookup.bq(825788702)].Visible = false;
                 MainGridView.Columns[StringLookup.bq(825788687)].Visible = false;

@@ -77,8 +77,8 @@ namespace Sto_Product_Report1
             cmd.CommandTimeout = 1200;
             cmd.Parameters.Add(StringLookup.bq(825789164), System.Data.SqlDbType.DateTime).Value = FromDateEdit.EditValue;
             cmd.Parameters.Add(StringLookup.bq(825789150), System.Data.SqlDbType.DateTime).Value = ToDateEdit.EditValue;
-            if (System.Convert.ToInt32(LookUpSelector.EditValue) > -1)
-                cmd.Parameters.Add(StringLookup.bq(825789134), System.Data.SqlDbType.Int).Value = LookUpSelector.EditValue;
+            if (System.Convert.ToInt32(WarehouseLookUp.EditValue) > -1)
+                cmd.Parameters.Add(StringLookup.bq(825789134), System.Data.SqlDbType.Int).Value = WarehouseLookUp.EditValue;
             else
                 cmd.Parameters.Add(StringLookup.bq(825789134), System.Data.SqlDbType.Int).Value = System.DBNull.Value;
 
@@ -181,18 +181,18 @@ namespace Sto_Product_Report1
             base.SetPermissionVars();
 
             DBRes.Fill(WarehouseDataSet, StringLookup.bq(825789796) + UserID.ToString() + StringLookup.bq(825789501), WarehouseTableName);
-            LookUpSelector.Properties.DataSource = WarehouseDataSet.Tables[WarehouseTableName];
+            WarehouseLookUp.Properties.DataSource = WarehouseDataSet.Tables[WarehouseTableName];
 
             if (WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825789534)).Length != 0)
-                LookUpSelector.EditValue = WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825789534))[0][StringLookup.bq(825790390)];
+                WarehouseLookUp.EditValue = WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825789534))[0][StringLookup.bq(825790390)];
             else
             {
                 if (WarehouseDataSet.Tables[WarehouseTableName].Rows.Count > 0)
                 {
                     if (WarehouseDataSet.Tables[WarehouseTableName].Select(StringLookup.bq(825790399) + DefaultSettings.active_warehouse_id.ToString()).Length != 0)
-                        LookUpSelector.EditValue = DefaultSettings.active_warehouse_id;
+                        WarehouseLookUp.EditValue = DefaultSettings.active_warehouse_id;
                     else
-                        LookUpSelector.EditValue = WarehouseDataSet.Tables[WarehouseTableName].Rows[0][StringLookup.bq(825790390)];
+                        WarehouseLookUp.EditValue = WarehouseDataSet.Tables[WarehouseTableName].Rows[0][StringLookup.bq(825790390)];
                 }
             }
             FromDateEdit.EditValue = DateTime.Now.AddDays(-7);
@@ -203,7 +203,7 @@ namespace Sto_Product_Report1
             bool isDeletable = base.isDeletable;
             bool isPrintable = base.isPrintable;
 
-            ComboSelector.SelectedIndex = 0;
+            ModeComboBox.SelectedIndex = 0;
         }
 
         private void OnRebuildRequested(Object as_sender, System.EventArgs e)

@@ -74,26 +74,26 @@ namespace Sto_Product_Report1
         // 선택영역 바인딩하기
         private string BuildSelectedCellsText(GridView view)
         {
-            string colA = StringLookup.bq(825788903);
-            string julA = StringLookup.bq(825788911);
-            string julB = "";
-            string colB;
+            string columnSeparator = StringLookup.bq(825788903);
+            string lineSeparator = StringLookup.bq(825788911);
+            string text = "";
+            string lineText;
 
             for (int iRow = 0; iRow < view.SelectedRowsCount; iRow++)
             {
-                int rows = view.GetSelectedRows()[iRow];
-                colB = string.Empty;
+                int rowHandle = view.GetSelectedRows()[iRow];
+                lineText = string.Empty;
 
-                foreach (DevExpress.XtraGrid.Columns.GridColumn colSel in view.GetSelectedCells(rows))
+                foreach (DevExpress.XtraGrid.Columns.GridColumn colSel in view.GetSelectedCells(rowHandle))
                 {
-                    colB = colB + ((colB != string.Empty) ? colA : string.Empty) + view.GetRowCellDisplayText(rows, colSel);
+                    lineText = lineText + ((lineText != string.Empty) ? columnSeparator : string.Empty) + view.GetRowCellDisplayText(rowHandle, colSel);
                 }
 
-                julB = julB + ((julB != string.Empty) ? julA : string.Empty) + colB;
+                text = text + ((text != string.Empty) ? lineSeparator : string.Empty) + lineText;
 
             }
 
-            return julB;
+            return text;
         }
 
         #endregion
@@ -104,7 +104,7 @@ namespace Sto_Product_Report1
         }
 
         private System.ComponentModel.IContainer Components;
-        private SimpleButton FirstButton;
+        private SimpleButton OpenDocumentButton;
         private SimpleButton SecondButton;
         private SimpleButton ThirdButton;
         private XtraTabPage FirstTabPage;
@@ -112,14 +112,14 @@ namespace Sto_Product_Report1
         private BarDockControl BarDockArea;
         private PanelControl TopPanel;
         private SimpleButton QueryButton;
-        private LabelControl FirstLabel;
-        private LabelControl SecondLabel;
-        private LookUpEdit LookUpSelector;
+        private LabelControl WarehouseLabel;
+        private LabelControl DateLabel;
+        private LookUpEdit WarehouseLookUp;
         private XtraTabControl MainTabControl;
         private XtraTabPage ReportTabPage;
         private PluginInterface._dateEdit ToDateEdit;
         private PluginInterface._dateEdit FromDateEdit;
-        private ComboBoxEdit ComboSelector;
+        private ComboBoxEdit ModeComboBox;
         private XtraTabPage DetailTabPage;
         private PanelControl FilterPanel;
         private PanelControl GridPanel;
@@ -166,7 +166,7 @@ namespace Sto_Product_Report1
         private BandedGridColumn MainGridColumn39;
         private BandedGridColumn MainGridColumn40;
         private BandedGridColumn MainGridColumn41;
-        private XtraTabPage ThirdTabPage;
+        private XtraTabPage SummaryTabPage;
         private GridControl detailGrid;
         private BandedGridView SecondGridView;
         private BandedGridColumn SecondGridColumn01;
