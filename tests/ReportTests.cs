@@ -41,8 +41,8 @@ namespace Sto_Product_Report1.Tests
 
         // User 1 may see costs and has warehouse 1 as default; user 2 has no rights and no default.
         private static readonly string Rows = $@"
-CREATE TABLE FormRight (UserID INT, FormName NVARCHAR(50), CanEdit BIT, CanDelete BIT, CanPrint BIT, CanSeeCost BIT);
-INSERT INTO FormRight VALUES (1, 'PMain', 1, 1, 1, 1), (2, 'PMain', 0, 0, 0, 0);
+CREATE TABLE FormRight (UserID INT, FormName NVARCHAR(50), CanSeeCost BIT);
+INSERT INTO FormRight VALUES (1, 'PMain', 1), (2, 'PMain', 0);
 INSERT INTO Warehouse VALUES (1, 'North'), (2, 'South');
 INSERT INTO UserWarehouse VALUES (1, 1, 1), (1, 2, 0), (2, 1, 0), (2, 2, 0);
 INSERT INTO Category VALUES (1, 'Tea'), (2, 'Snack');

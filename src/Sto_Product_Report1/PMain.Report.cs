@@ -36,7 +36,7 @@ namespace Sto_Product_Report1
                 {
                     ev_arg.Appearance.BackColor = Color.PaleGreen;
                 }
-                else if (!NULL.Contains(ev_arg.CellValue) && (decimal)System.Math.Round(System.Convert.ToDecimal(ev_arg.CellValue), 4) < 0)
+                else if (!NULL.Contains(ev_arg.CellValue) && System.Math.Round(System.Convert.ToDecimal(ev_arg.CellValue), 4) < 0)
                 {
                     ev_arg.Appearance.BackColor = Color.FromArgb(255, 192, 192);
                 }
@@ -55,7 +55,7 @@ namespace Sto_Product_Report1
                 {
                     ev_arg.Appearance.BackColor = Color.FromArgb(255, 255, 192);//yellow
                 }
-                else if (!NULL.Contains(ev_arg.CellValue) && (decimal)System.Math.Round(System.Convert.ToDecimal(ev_arg.CellValue), 2) < 0)
+                else if (!NULL.Contains(ev_arg.CellValue) && System.Math.Round(System.Convert.ToDecimal(ev_arg.CellValue), 2) < 0)
                 {
                     ev_arg.Appearance.BackColor = Color.FromArgb(255, 192, 192);//red
                 }
@@ -82,7 +82,7 @@ namespace Sto_Product_Report1
             else
                 cmd.Parameters.Add(StringLookup.bq(825789134), System.Data.SqlDbType.Int).Value = System.DBNull.Value;
 
-            cmd.CommandText = SqlResources.bg().GetString(StringLookup.bq(825788962), CultureInfo.GetCultureInfo(StringLookup.bq(825788952)));
+            cmd.CommandText = SqlResources.GetResourceManager().GetString(StringLookup.bq(825788962), CultureInfo.GetCultureInfo(StringLookup.bq(825788952)));
             System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter(cmd);
             try
             {
@@ -199,10 +199,6 @@ namespace Sto_Product_Report1
             ToDateEdit.EditValue = DateTime.Now;
 
             ConfigureColumns();
-            bool isEditable = base.isEditable;
-            bool isDeletable = base.isDeletable;
-            bool isPrintable = base.isPrintable;
-
             ModeComboBox.SelectedIndex = 0;
         }
 

@@ -7,6 +7,6 @@ namespace Sto_Product_Report1
     {
         private static ResourceManager resources;
 
-        internal static ResourceManager bg() => resources ?? (resources = new ResourceManager(typeof(SqlResources).FullName, typeof(SqlResources).Assembly));
+        internal static ResourceManager GetResourceManager() => resources ?? (resources = new ResourceManager(typeof(SqlResources).FullName, typeof(SqlResources).Assembly));
     }
 }

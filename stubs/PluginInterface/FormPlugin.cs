@@ -20,7 +20,7 @@ namespace PluginInterface
     {
         public SqlConnection Conn;
         public int UserID;
-        public bool isEditable, isDeletable, isPrintable, is_can_see_cost;
+        public bool is_can_see_cost;
 
         // The values that count as empty.
         protected static readonly List<object> NULL = new List<object> { null, DBNull.Value };
@@ -31,16 +31,12 @@ namespace PluginInterface
         public void SetPermissionVars()
         {
             var rights = new DataSet();
-            var cmd = new SqlCommand("SELECT CanEdit, CanDelete, CanPrint, CanSeeCost FROM FormRight WHERE UserID = @UserID AND FormName = @FormName", Conn);
+            var cmd = new SqlCommand("SELECT CanSeeCost FROM FormRight WHERE UserID = @UserID AND FormName = @FormName", Conn);
             cmd.Parameters.AddWithValue("@UserID", UserID);
             cmd.Parameters.AddWithValue("@FormName", Name);
             new SqlDataAdapter(cmd).Fill(rights);
             var row = rights.Tables[0].Rows.Cast<DataRow>().FirstOrDefault();
-            bool Right(int i) => row != null && Convert.ToBoolean(row[i]);
-            isEditable = Right(0);
-            isDeletable = Right(1);
-            isPrintable = Right(2);
-            is_can_see_cost = Right(3);
+            is_can_see_cost = row != null && Convert.ToBoolean(row[0]);
         }
 
         public virtual void SetOrShowErrMsg(string text) => MessageBox.Show(this, text, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -1,8 +1,7 @@
 -- Sample data for the SQL Server stand-in (run after src/Sto_Product_Report1/Schema.sql), dated from today.
 -- FormRight is the host's rights table, read by the PluginInterface stand-in's SetPermissionVars.
-CREATE TABLE FormRight (UserID INT NOT NULL, FormName NVARCHAR(50) NOT NULL,
-  CanEdit BIT NOT NULL, CanDelete BIT NOT NULL, CanPrint BIT NOT NULL, CanSeeCost BIT NOT NULL);
-INSERT INTO FormRight VALUES (1, 'PMain', 1, 1, 1, 1);
+CREATE TABLE FormRight (UserID INT NOT NULL, FormName NVARCHAR(50) NOT NULL, CanSeeCost BIT NOT NULL);
+INSERT INTO FormRight VALUES (1, 'PMain', 1);
 INSERT INTO Warehouse VALUES (1, 'Main warehouse'), (2, 'Branch warehouse');
 INSERT INTO UserWarehouse VALUES (1, 1, 1), (1, 2, 0);
 INSERT INTO Category VALUES (1, 'Beverages'), (2, 'Snacks'), (3, 'Household');
